@@ -72,11 +72,11 @@ namespace UIAudioFX
                 return !_SpkRealtekDevice.IsDefault &&
                    !(_HpRealtekDevice != null && _HpRealtekDevice.IsDefault) &&
                    !(_USBHeadPhonesDevice != null && _USBHeadPhonesDevice.IsDefault) &&
-                   !(_SPDIFRealtekDevice != null && _SPDIFRealtekDevice.IsDefault && (_SPDIFRealtekDevice.NahimicType == EAudioDeviceType.HiFiHeadphones || _SPDIFRealtekDevice.NahimicType == EAudioDeviceType.HiFiSpeakers)) &&
+                   !(_SPDIFRealtekDevice != null && _SPDIFRealtekDevice.IsDefault && (_SPDIFRealtekDevice.ObnenexType == EAudioDeviceType.HiFiHeadphones || _SPDIFRealtekDevice.ObnenexType == EAudioDeviceType.HiFiSpeakers)) &&
                    !(_SpkRealtekDevice.IsDisabled &&
                      (_HpRealtekDevice == null || _HpRealtekDevice.IsDisabled) &&
                      (_USBHeadPhonesDevice == null || _USBHeadPhonesDevice.IsDisabled) &&
-                     (_SPDIFRealtekDevice == null || _SPDIFRealtekDevice.IsDisabled || (_SPDIFRealtekDevice.NahimicType != EAudioDeviceType.HiFiHeadphones && _SPDIFRealtekDevice.NahimicType != EAudioDeviceType.HiFiSpeakers)));
+                     (_SPDIFRealtekDevice == null || _SPDIFRealtekDevice.IsDisabled || (_SPDIFRealtekDevice.ObnenexType != EAudioDeviceType.HiFiHeadphones && _SPDIFRealtekDevice.ObnenexType != EAudioDeviceType.HiFiSpeakers)));
             }
         }
         public bool IsActivateOverlayVisible
@@ -88,7 +88,7 @@ namespace UIAudioFX
                 // clause includes USB.
                 return _SpkRealtekDevice.IsDisabled &&
                        (_HpRealtekDevice == null || _HpRealtekDevice.IsDisabled) &&
-                       (_SPDIFRealtekDevice == null || _SPDIFRealtekDevice.IsDisabled || (SPDIFRealtekDevice.NahimicType != EAudioDeviceType.HiFiHeadphones && SPDIFRealtekDevice.NahimicType != EAudioDeviceType.HiFiSpeakers));
+                       (_SPDIFRealtekDevice == null || _SPDIFRealtekDevice.IsDisabled || (SPDIFRealtekDevice.ObnenexType != EAudioDeviceType.HiFiHeadphones && SPDIFRealtekDevice.ObnenexType != EAudioDeviceType.HiFiSpeakers));
             }
         }
         public Boolean DisableDeviceManager
