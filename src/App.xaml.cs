@@ -20,6 +20,7 @@ namespace UIAudioFX
 
 		private void Application_Startup(object sender, StartupEventArgs e)
 		{
+			this.StopIfSecondOne();
 			Shell.SetCurrentProcessExplicitAppUserModelID("Obnenex.ObnenexPELRAVEL");
 			// Only the first argument is checked, ignoring case; any other or missing argument
 			// leaves both flags false.
