@@ -112,6 +112,13 @@ namespace UIAudioFX
                 this.playbackDeviceName.Visibility = Visibility.Hidden;
                 this.playbackDeviceGrid.Visibility = Visibility.Hidden;
                 this.mainGrid.ColumnDefinitions[0].Width = new GridLength(0);
+                this.mainGrid.Children.Remove(this.DefaultOverlay);
+                this.mainGrid.Children.Remove(this.ActivateOverlay);
+            }
+            else
+            {
+                this.mainGrid.Children.Remove(this.NoDeviceManagerDefaultOverlay);
+                this.mainGrid.Children.Remove(this.NoDeviceManagerActivateOverlay);
             }
         }
 

@@ -72,6 +72,32 @@ namespace UIAudioFX
         }
 
         /// <summary>
+        /// Shown only when no supported microphone is default and at least one is enabled; the
+        /// all-disabled case is left to the activate overlay. False while no microphone exists.
+        /// </summary>
+        public bool IsNotDefaultOverlayVisible
+        {
+            get
+            {
+                return _MicRealtekDevice != null &&
+                       !_MicRealtekDevice.IsDefault &&
+                       !(_FpMicRealtekDevice != null && _FpMicRealtekDevice.IsDefault) &&
+                       !(_MicRealtekDevice.IsDisabled &&
+                         (_FpMicRealtekDevice == null || _FpMicRealtekDevice.IsDisabled));
+            }
+        }
+
+        public bool IsActivateOverlayVisible
+        {
+            get
+            {
+                return _MicRealtekDevice != null &&
+                       _MicRealtekDevice.IsDisabled &&
+                       (_FpMicRealtekDevice == null || _FpMicRealtekDevice.IsDisabled);
+            }
+        }
+
+        /// <summary>
         /// Always true, so the constructor always hides the playback column.
         /// </summary>
         public bool DisableDeviceManager
@@ -93,6 +119,13 @@ namespace UIAudioFX
                 playbackDeviceName.Visibility = Visibility.Hidden;
                 playbackDeviceGrid.Visibility = Visibility.Hidden;
                 mainGrid.ColumnDefinitions[0].Width = new GridLength(0);
+                mainGrid.Children.Remove(DefaultOverlay);
+                mainGrid.Children.Remove(ActivateOverlay);
+            }
+            else
+            {
+                mainGrid.Children.Remove(NoDeviceManagerDefaultOverlay);
+                mainGrid.Children.Remove(NoDeviceManagerActivateOverlay);
             }
         }
 
@@ -106,6 +139,9 @@ namespace UIAudioFX
             Initialize();
             _mmDeviceEnumerator = new MMDeviceEnumerator();
             _mmDeviceEnumerator.RegisterEndpointNotificationCallback(this);
+
+            NotifyPropertyChanged("IsNotDefaultOverlayVisible");
+            NotifyPropertyChanged("IsActivateOverlayVisible");
         }
 
         /// <summary>
@@ -204,6 +240,10 @@ namespace UIAudioFX
                     }
                 }
             }
+            if (_MicRealtekDevice != null)
+            {
+                _MicRealtekDevice.PropertyChanged += AudioDevice_PropertyChanged;
+            }
             // Raised before DataContext is set; bindings read the current values once DataContext
             // is assigned below.
             NotifyPropertyChanged("RealtekDevice");
@@ -213,6 +253,7 @@ namespace UIAudioFX
             {
                 // Kept separate from the main device, and null when no front panel input exists.
                 _FpMicRealtekDevice = new AudioDevice(sDeviceId, EAudioDeviceType.Microphone, GeoLocation.Front_Panel);
+                _FpMicRealtekDevice.PropertyChanged += AudioDevice_PropertyChanged;
             }
             catch
             {
@@ -241,6 +282,18 @@ namespace UIAudioFX
             // Reached only when device detection succeeded; the stream may still have failed to
             // open.
             m_IsInit = true;
+        }
+
+        private void AudioDevice_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            // Only default and enabled state change the overlays.
+            if (e.PropertyName == "IsDefault" || e.PropertyName == "IsDisabled")
+            {
+                NotifyPropertyChanged("IsNotDefaultOverlayVisible");
+                NotifyPropertyChanged("IsActivateOverlayVisible");
+                NotifyPropertyChanged("RealtekDevice");
+                NotifyPropertyChanged("FrontPanelRealtekDevice");
+            }
         }
 
         /// <summary>
@@ -387,6 +440,8 @@ namespace UIAudioFX
                     }
                     // Raised even if creation failed, so the binding sees a null device.
                     NotifyPropertyChanged("CurrentDefaultDevice");
+                    NotifyPropertyChanged("IsNotDefaultOverlayVisible");
+                    NotifyPropertyChanged("IsActivateOverlayVisible");
                 }
                 )
             );
