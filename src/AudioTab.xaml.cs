@@ -69,11 +69,11 @@ namespace UIAudioFX
                 // Shown only when no supported device is default and at least one is enabled; the
                 // all-disabled case is left to the activate overlay. SPDIF counts only when its
                 // type is HiFiHeadphones or HiFiSpeakers.
-                return !_SpkRealtekDevice.IsDefault &&
+                return !(_SpkRealtekDevice != null && _SpkRealtekDevice.IsDefault) &&
                    !(_HpRealtekDevice != null && _HpRealtekDevice.IsDefault) &&
                    !(_USBHeadPhonesDevice != null && _USBHeadPhonesDevice.IsDefault) &&
                    !(_SPDIFRealtekDevice != null && _SPDIFRealtekDevice.IsDefault && (_SPDIFRealtekDevice.ObnenexType == EAudioDeviceType.HiFiHeadphones || _SPDIFRealtekDevice.ObnenexType == EAudioDeviceType.HiFiSpeakers)) &&
-                   !(_SpkRealtekDevice.IsDisabled &&
+                   !((_SpkRealtekDevice == null || _SpkRealtekDevice.IsDisabled) &&
                      (_HpRealtekDevice == null || _HpRealtekDevice.IsDisabled) &&
                      (_USBHeadPhonesDevice == null || _USBHeadPhonesDevice.IsDisabled) &&
                      (_SPDIFRealtekDevice == null || _SPDIFRealtekDevice.IsDisabled || (_SPDIFRealtekDevice.ObnenexType != EAudioDeviceType.HiFiHeadphones && _SPDIFRealtekDevice.ObnenexType != EAudioDeviceType.HiFiSpeakers)));
@@ -85,8 +85,8 @@ namespace UIAudioFX
             {
                 // USB headphones are not checked here, so the activate overlay can show while they
                 // are enabled; the not-default overlay then stays hidden because its all-disabled
-                // clause includes USB.
-                return _SpkRealtekDevice.IsDisabled &&
+                // clause includes USB. False while no speaker device exists.
+                return _SpkRealtekDevice != null && _SpkRealtekDevice.IsDisabled &&
                        (_HpRealtekDevice == null || _HpRealtekDevice.IsDisabled) &&
                        (_SPDIFRealtekDevice == null || _SPDIFRealtekDevice.IsDisabled || (SPDIFRealtekDevice.ObnenexType != EAudioDeviceType.HiFiHeadphones && SPDIFRealtekDevice.ObnenexType != EAudioDeviceType.HiFiSpeakers));
             }
@@ -138,7 +138,12 @@ namespace UIAudioFX
         }
         private void UserControl_Unloaded(object sender, RoutedEventArgs e)
         {
-            _mmDeviceEnumerator.UnregisterEndpointNotificationCallback(this);
+            if (_mmDeviceEnumerator != null)
+            {
+                _mmDeviceEnumerator.UnregisterEndpointNotificationCallback(this);
+                _mmDeviceEnumerator.Dispose();
+                _mmDeviceEnumerator = null;
+            }
             Uninitialize();
         }
         private void Initialize()
@@ -340,7 +345,13 @@ namespace UIAudioFX
                         _CurrentDefaultDevice.Dispose();
                         _CurrentDefaultDevice = null;
                     }
-                    _CurrentDefaultDevice = new AudioDevice(DataFlow.Render);
+                    try
+                    {
+                        _CurrentDefaultDevice = new AudioDevice(DataFlow.Render);
+                    }
+                    catch
+                    {
+                    }
                 }
                 NotifyPropertyChanged("CurrentDefaultDevice");
                 this.NotifyPropertyChanged("IsNotDefaultOverlayVisible");

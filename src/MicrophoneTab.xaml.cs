@@ -151,7 +151,12 @@ namespace UIAudioFX
         {
             // Unregistering here stops default-device callbacks from reaching a control that has
             // released its devices.
-            _mmDeviceEnumerator.UnregisterEndpointNotificationCallback(this);
+            if (_mmDeviceEnumerator != null)
+            {
+                _mmDeviceEnumerator.UnregisterEndpointNotificationCallback(this);
+                _mmDeviceEnumerator.Dispose();
+                _mmDeviceEnumerator = null;
+            }
             Uninitialize();
         }
 
@@ -313,6 +318,12 @@ namespace UIAudioFX
                     _MicRealtekDevice = null;
                 }
 
+                if (_FpMicRealtekDevice != null)
+                {
+                    _FpMicRealtekDevice.Dispose();
+                    _FpMicRealtekDevice = null;
+                }
+
                 if (_DefaultDevice != null)
                 {
                     _DefaultDevice.Dispose();
@@ -354,6 +365,11 @@ namespace UIAudioFX
                 }
                 catch
                 {
+                    if (_audioClient != null)
+                    {
+                        _audioClient.Dispose();
+                        _audioClient = null;
+                    }
                 }
             }
         }
