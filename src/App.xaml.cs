@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Linq;
 using System.Diagnostics;
 using System.Reflection;
 using System.Windows;
@@ -44,15 +43,15 @@ namespace UIAudioFX
 
 		private void App_DispatcherUnhandledException(object sender, System.Windows.Threading.DispatcherUnhandledExceptionEventArgs e)
 		{
-			string path = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "\\ObnenexPELRAVEL1.2.12";
-			if (!Directory.Exists(path))
+			string logFolder = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "\\ObnenexPELRAVEL1.2.12";
+			if (!Directory.Exists(logFolder))
 			{
-				Directory.CreateDirectory(path);
+				Directory.CreateDirectory(logFolder);
 			}
-			string path2 = path + "/UnhandledException.log";
+			string logFile = logFolder + "/UnhandledException.log";
 			// Appends one entry per exception: the local time, the exception text and a blank
 			// line.
-			using (StreamWriter streamWriter = File.AppendText(path2))
+			using (StreamWriter streamWriter = File.AppendText(logFile))
 			{
 				streamWriter.WriteLine(DateTime.Now);
 				streamWriter.WriteLine(e.Exception.ToString());
@@ -64,9 +63,8 @@ namespace UIAudioFX
 
 		private void StopIfSecondOne()
 		{
-			Process.GetCurrentProcess();
 			Process[] processesByName = Process.GetProcessesByName(Path.GetFileNameWithoutExtension(Assembly.GetEntryAssembly().Location));
-			if (processesByName.Count<Process>() > 1)
+			if (processesByName.Length > 1)
 			{
 				base.Shutdown();
 			}
@@ -82,39 +80,39 @@ namespace UIAudioFX
 
 		public static void LaunchExternalUI(bool LaunchRTKUI, bool LaunchCMUI)
 		{
-			string text = null;
-			// If both flags are set, the second path wins. If neither is set, text stays null,
+			string uiPath = null;
+			// If both flags are set, the second path wins. If neither is set, uiPath stays null,
 			// File.Exists returns false and the message appears.
 			if (Environment.Is64BitOperatingSystem)
 			{
 				if (LaunchRTKUI)
 				{
-					text = Environment.GetEnvironmentVariable("ProgramW6432") + "\\Realtek\\Audio\\HDA\\RtkNGUI64.exe";
+					uiPath = Environment.GetEnvironmentVariable("ProgramW6432") + "\\Realtek\\Audio\\HDA\\RtkNGUI64.exe";
 				}
 				if (LaunchCMUI)
 				{
-					text = Environment.GetEnvironmentVariable("ProgramW6432") + "\\Xtreme Audio DAC\\CPL\\Xtreme Audio DAC_x64.exe";
+					uiPath = Environment.GetEnvironmentVariable("ProgramW6432") + "\\Xtreme Audio DAC\\CPL\\Xtreme Audio DAC_x64.exe";
 				}
 			}
 			else
 			{
 				if (LaunchRTKUI)
 				{
-					text = Environment.GetEnvironmentVariable("ProgramFiles") + "\\Realtek\\Audio\\HDA\\RtkNGUI.exe";
+					uiPath = Environment.GetEnvironmentVariable("ProgramFiles") + "\\Realtek\\Audio\\HDA\\RtkNGUI.exe";
 				}
 				if (LaunchCMUI)
 				{
-					text = Environment.GetEnvironmentVariable("ProgramFiles") + "\\Xtreme Audio DAC\\CPL\\Xtreme Audio DAC.exe";
+					uiPath = Environment.GetEnvironmentVariable("ProgramFiles") + "\\Xtreme Audio DAC\\CPL\\Xtreme Audio DAC.exe";
 				}
 			}
-			if (File.Exists(text))
+			if (File.Exists(uiPath))
 			{
 				Process process = new Process();
-				process.StartInfo.FileName = text;
+				process.StartInfo.FileName = uiPath;
 				process.Start();
 				return;
 			}
-			MessageBox.Show("External UI not found: " + text);
+			MessageBox.Show("External UI not found: " + uiPath);
 		}
 	}
 }
