@@ -303,28 +303,28 @@ namespace UIAudioFX
 
         private void SetAsDefaultButton_Click(object sender, RoutedEventArgs e)
         {
-            System.Diagnostics.Process MsgProc = new System.Diagnostics.Process();
-            MsgProc.StartInfo.FileName = "RunDll32.exe ";
+            System.Diagnostics.Process soundPanel = new System.Diagnostics.Process();
+            soundPanel.StartInfo.FileName = "RunDll32.exe ";
             // Opens the Sound control panel on its first tab, where the user picks the default
             // playback device.
-            MsgProc.StartInfo.Arguments = "shell32.dll,Control_RunDLL mmsys.cpl,,0";
-            MsgProc.StartInfo.UseShellExecute = true;
-            MsgProc.Start();
+            soundPanel.StartInfo.Arguments = "shell32.dll,Control_RunDLL mmsys.cpl,,0";
+            soundPanel.StartInfo.UseShellExecute = true;
+            soundPanel.Start();
         }
         private void ActivateButton_Click(object sender, RoutedEventArgs e)
         {
-            AudioDeviceManagerLib.AudioDeviceManagerCOM AudioDeviceManagerCOM = new AudioDeviceManagerLib.AudioDeviceManagerCOMClass();
+            AudioDeviceManagerLib.AudioDeviceManagerCOM deviceManager = new AudioDeviceManagerLib.AudioDeviceManagerCOMClass();
             // Enables the speaker endpoint; the overlays refresh only if the device then raises
             // IsDisabled.
-            AudioDeviceManagerCOM.SetDeviceState(_SpkRealtekDevice.ID, true);
+            deviceManager.SetDeviceState(_SpkRealtekDevice.ID, true);
         }
 
-        private void NODM_ActivateButton_Click1(object sender, RoutedEventArgs e)
+        private void NODMDefaultActivateButton_Click(object sender, RoutedEventArgs e)
         {
             App.LaunchExternalUI(m_bLaunchRTKUI, m_bLaunchCMUI);
         }
 
-        private void NODM_ActivateButton_Click2(object sender, RoutedEventArgs e)
+        private void NODMActivateButton_Click(object sender, RoutedEventArgs e)
         {
             App.LaunchExternalUI(m_bLaunchRTKUI, m_bLaunchCMUI);
         }

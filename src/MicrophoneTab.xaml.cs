@@ -417,13 +417,13 @@ namespace UIAudioFX
             OpenAudioStream();
         }
 
-        private void NODM_ActivateButton_Click1(object sender, RoutedEventArgs e)
+        private void NODMDefaultActivateButton_Click(object sender, RoutedEventArgs e)
         {
             // Hands off to the external UI chosen by which device list matched in Initialize.
             App.LaunchExternalUI(m_bLaunchRTKUI, m_bLaunchCMUI);
         }
 
-        private void NODM_ActivateButton_Click2(object sender, RoutedEventArgs e)
+        private void NODMActivateButton_Click(object sender, RoutedEventArgs e)
         {
             App.LaunchExternalUI(m_bLaunchRTKUI, m_bLaunchCMUI);
         }
