@@ -173,9 +173,9 @@ namespace UIAudioFX
             // all check devices
 
 
-		if ("subsys_1462D976|subsys_1462D977|subsys_1462D978|subsys_1462D990|subsys_1462D980|subsys_1462D966|subsys_1462D883|subsys_1462D968|subsys_1462DA11|subsys_1462DA12|subsys_1462B089|subsys_1462B090|subsys_1462B106".Length > 0)
+		string checkDevices = "subsys_1462D976|subsys_1462D977|subsys_1462D978|subsys_1462D990|subsys_1462D980|subsys_1462D966|subsys_1462D883|subsys_1462D968|subsys_1462DA11|subsys_1462DA12|subsys_1462B089|subsys_1462B090|subsys_1462B106";
+		if (checkDevices.Length > 0)
 		{
-			string checkDevices = "subsys_1462D976|subsys_1462D977|subsys_1462D978|subsys_1462D990|subsys_1462D980|subsys_1462D966|subsys_1462D883|subsys_1462D968|subsys_1462DA11|subsys_1462DA12|subsys_1462B089|subsys_1462B090|subsys_1462B106";
 			string[] aCheckDevices = checkDevices.Split('|');
             foreach (string checkDevice in aCheckDevices)
             {
@@ -191,11 +191,11 @@ namespace UIAudioFX
 			}
 		}
 
-		if ( (!bDeviceFound) )
+		if (!bDeviceFound)
 		{   
-			if ("vid_1462&pid_d966|vid_1462&pid_114F|vid_1462&pid_115E".Length > 0)
+			checkDevices = "vid_1462&pid_d966|vid_1462&pid_114F|vid_1462&pid_115E";
+			if (checkDevices.Length > 0)
 			{
-				string checkDevices = "vid_1462&pid_d966|vid_1462&pid_114F|vid_1462&pid_115E";
 				string[] aCheckDevices = checkDevices.Split('|');
                 foreach (string checkDevice in aCheckDevices)
 				{
